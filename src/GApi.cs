@@ -73,6 +73,8 @@ public partial class GApi : MonoBehaviour
         msgThread = new Thread(new ThreadStart(MsgReadStart));
         msgThread.Start();
         msgThread.IsBackground = true;
+
+        GData.lastPidOffset = InitDevice(0) ? ddPidOffset.value : -1;
     }
 
     void OnDestroy()
@@ -88,9 +90,11 @@ public partial class GApi : MonoBehaviour
         hid_exit();
     }
 
+    // Opens the device again once it is plugged back in.
     void Update()
     {
-
+        if (!IsConnect(0) || GData.lastPidOffset < 0)
+            GData.lastPidOffset = InitDevice(0) ? ddPidOffset.value : -1;
     }
 
 
@@ -107,7 +111,7 @@ public partial class GApi : MonoBehaviour
             for (int i = 0; i < validLen; ++i)
             {
                 if (i >= 4) break;
-                pcbData.validValue += (msgRead[7 + i] << (i * 8));
+                pcbData.validValue += (short)(msgRead[7 + i] << (i * 8));
             }
         }
 
@@ -117,7 +121,7 @@ public partial class GApi : MonoBehaviour
             for (int i = 0; i < releaseLen; ++i)
             {
                 if (i >= 4) break;
-                pcbData.releaseValue += (msgRead[7 + validLen + i] << (i * 8));
+                pcbData.releaseValue += (short)(msgRead[7 + validLen + i] << (i * 8));
             }
         }
     }

@@ -1,7 +1,7 @@
 /*
  * Clicking a mode button stores its index in the shared GData.currMode, then shows that button's
- * caption and the PRODUCT_NAME entry at the same index. Clicking the mode that is already active
- * changes nothing.
+ * caption and the device's PRODUCT_NAME, and shows that mode's controller panel. Clicking the mode
+ * that is already active changes nothing.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -30,7 +30,8 @@ public class ModeSelect : MonoBehaviour {
 
         GData.currMode = id;
         txtCurrModeTips.text = btnModes[GData.currMode].GetComponentInChildren<Text>().text;
-        txtProductName.text = GData.PRODUCT_NAME[GData.currMode];
+        txtProductName.text = GData.PRODUCT_NAME[0];
+        PannelSel.OnChangeMode();
     }
 
 }

@@ -1,7 +1,7 @@
 /// <summary>
 /// Binding of one board input: device, function, values and panel key id.
 /// </summary>
-public class PcbIndexData
+public struct PcbIndexData
 {
     public byte devType;
     public byte funType;

@@ -18,12 +18,13 @@ public class PlayerSelect : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Only the visuals change and GData.currPlayer is not set here. The chosen button gets its
-    /// pressed colour with black text and the rest get their normal colour with white text; an id
-    /// outside the array leaves every button normal.
+    /// The id becomes GData.currPlayer. The chosen button gets its pressed colour with black text
+    /// and the rest get their normal colour with white text; an id outside the array leaves every
+    /// button normal.
     /// </summary>
     public void SetPlayer(int id)
     {
+        GData.currPlayer = id;
         for (int i = 0; i < btnPlayers.Length;i++)
         {
             if (id == i)

@@ -94,6 +94,16 @@ public class ButtonPcbIndex : MonoBehaviour
         int nextState = (state + 1) % 2;
 
         SetButton(nextState);
+        if (nextState == 1)
+        {
+            GData.currSetPcbIndex = id;
+            GData.currPcbButton = GetComponent<Button>();
+        }
+        else if (GData.currPcbButton == GetComponent<Button>())
+        {
+            GData.currSetPcbIndex = -1;
+            GData.currPcbButton = null;
+        }
         
         if (nextState == 0 || nextState == 1)
         {
