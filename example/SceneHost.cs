@@ -1,12 +1,14 @@
 /*
  * Does Unity's part for the scripts, since the scene is not written: builds the objects the scene
  * holds, wired as the scripts' public fields expect, runs Awake and Start, then reads commands
- * from standard input, one a line, and runs one Update frame after each (README: the start).
+ * from standard input, one a line, and runs one Update frame after each, at about 60 frames a
+ * second (README: the start).
  */
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -183,47 +185,77 @@ public class Scene
 
     /// <summary>
     /// Calls a method of the object's script as a button's OnClick does, and gives back what it
-    /// returns and the fields of a ref PcbIndexData.
+    /// returns and the fields of a ref PcbIndexData. A name that is no object names a class, such as
+    /// GData: its static method is called, or its static field read (args index an array).
     /// </summary>
-    public string Call(string objectName, string methodName, string[] args)
+    public string Call(string objectName, string memberName, string[] args)
     {
-        foreach (MonoBehaviour script in objects[objectName].GetComponentsInChildren<MonoBehaviour>())
+        object target = null;
+        MethodInfo method = null;
+        if (objects.ContainsKey(objectName))
         {
-            MethodInfo method = script.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (script.gameObject != objects[objectName] || method == null)
-                continue;
-
-            ParameterInfo[] parameters = method.GetParameters();
-            object[] values = new object[parameters.Length];
-            int next = 0;
-            for (int i = 0; i < parameters.Length; i++)
+            foreach (MonoBehaviour script in objects[objectName].GetComponentsInChildren<MonoBehaviour>())
             {
-                Type type = parameters[i].ParameterType;
-                if (type.IsByRef)
-                    values[i] = Activator.CreateInstance(type.GetElementType());
-                else if (type == typeof(BaseEventData))
-                    values[i] = new BaseEventData();
-                else if (next < args.Length)
-                    values[i] = Convert(args[next++], type);
-                else
-                    values[i] = parameters[i].DefaultValue;
-            }
-            object result = method.Invoke(script, values);
-            List<string> lines = new List<string>();
-            if (method.ReturnType != typeof(void))
-                lines.Add(string.Format("{0}", result));
-            for (int i = 0; i < parameters.Length; i++)
-            {
-                if (values[i] is PcbIndexData)
+                if (method == null && script.gameObject == objects[objectName])
                 {
-                    PcbIndexData data = (PcbIndexData)values[i];
-                    lines.Add(string.Format("{0}: devType={1} funType={2} validValue={3} releaseValue={4} keyId={5}",
-                        parameters[i].Name, data.devType, data.funType, data.validValue, data.releaseValue, data.keyId));
+                    target = script;
+                    method = script.GetType().GetMethod(memberName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                 }
             }
-            return string.Join("\n", lines);
         }
-        throw new MissingMethodException(objectName, methodName);
+        else
+        {
+            Type type = typeof(GData).Assembly.GetType(objectName, true);
+            FieldInfo field = type.GetField(memberName, BindingFlags.Static | BindingFlags.Public);
+            if (field != null)
+            {
+                object value = field.GetValue(null);
+                if (args.Length > 0)
+                    value = ((Array)value).GetValue(Array.ConvertAll(args, int.Parse));
+                return Describe(memberName, value);
+            }
+            method = type.GetMethod(memberName, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+        }
+        if (method == null)
+            throw new MissingMethodException(objectName, memberName);
+
+        ParameterInfo[] parameters = method.GetParameters();
+        object[] values = new object[parameters.Length];
+        int next = 0;
+        for (int i = 0; i < parameters.Length; i++)
+        {
+            Type type = parameters[i].ParameterType;
+            if (type.IsByRef)
+                values[i] = Activator.CreateInstance(type.GetElementType());
+            else if (type == typeof(BaseEventData))
+                values[i] = new BaseEventData();
+            else if (next < args.Length)
+                values[i] = Convert(args[next++], type);
+            else
+                values[i] = parameters[i].DefaultValue;
+        }
+        object result = method.Invoke(target, values);
+        List<string> lines = new List<string>();
+        if (method.ReturnType != typeof(void))
+            lines.Add(Describe(null, result));
+        for (int i = 0; i < parameters.Length; i++)
+        {
+            if (values[i] is PcbIndexData)
+                lines.Add(Describe(parameters[i].Name, values[i]));
+        }
+        return string.Join("\n", lines);
+    }
+
+    static string Describe(string name, object value)
+    {
+        string text = string.Format("{0}", value);
+        if (value is PcbIndexData)
+        {
+            PcbIndexData data = (PcbIndexData)value;
+            text = string.Format("devType={0} funType={1} validValue={2} releaseValue={3} keyId={4}",
+                data.devType, data.funType, data.validValue, data.releaseValue, data.keyId);
+        }
+        return name == null ? text : name + ": " + text;
     }
 
     static object Convert(string arg, Type type)
@@ -274,7 +306,10 @@ public static class SceneHost
                 if (!string.IsNullOrEmpty(output))
                     Console.WriteLine(output);
                 for (int i = 0; i < frames; i++)
+                {
                     scene.Send("Update");
+                    Thread.Sleep(16);
+                }
             }
             catch (Exception e)
             {
@@ -299,6 +334,8 @@ public static class SceneHost
                 Input.SetKey((KeyCode)int.Parse(arg), words[2] == "1");
                 return null;
             case "plug":
+                if (words.Length > 2)
+                    XbsDevice.xbs_set_pid_offset(int.Parse(words[2]));
                 XbsDevice.xbs_plug(int.Parse(arg));
                 return null;
             case "yoke":
