@@ -1,7 +1,8 @@
 /*
  * Drives one board-pin button through three states: empty, waiting for a key, and bound to a key.
- * A click toggles the button between empty and waiting. It also clears this player's stored pin
- * entry and sends the cleared pin to the device through GApi. Entering the waiting state first
+ * A click toggles the button between empty and waiting; the waiting pin is GData.currSetPcbIndex,
+ * the one the panels bind. It also clears this player's stored pin entry and sends the cleared pin
+ * to the device through GApi. Entering the waiting state first
  * unbinds any held key from the panel that matches GData.currMode (keyboard, DirectInput or Xbox).
  * SetKeyValue records a key and takes its name from that mode's name table, and state 2 displays
  * that name.

@@ -189,11 +189,6 @@ namespace UnityEngine
         {
             return new Vector3(v.x * d, v.y * d, v.z * d);
         }
-
-        public override string ToString()
-        {
-            return string.Format("({0}, {1}, {2})", x, y, z);
-        }
     }
 
     public struct Color
