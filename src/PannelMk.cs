@@ -116,10 +116,9 @@ public class PannelMk : MonoBehaviour {
                 GData.pcbIndexData[GData.currPlayer, GData.currSetPcbIndex].devType = 2;
                 GData.pcbIndexData[GData.currPlayer, GData.currSetPcbIndex].releaseValue = 0;
                 GData.pcbIndexData[GData.currPlayer, GData.currSetPcbIndex].keyId = id;
-                // Keyboard bindings go out through OnSetRotateDeviceFunction with device type 2,
-                // and mouse bindings below through OnSetKeyFunction; both pack the target as
-                // player * 16 + index + 1.
-                GApi.Instance.OnSetRotateDeviceFunction(2, funcType, validValue, 0, (byte)(GData.currPlayer * 16+GData.currSetPcbIndex + 1), 0);
+                // Keyboard bindings go out through OnSetKeyFunction with device type 2, as mouse
+                // bindings below do; both pack the target as player * 16 + index + 1.
+                GApi.Instance.OnSetKeyFunction(2, funcType, validValue, 0, (byte)(GData.currPlayer * 16+GData.currSetPcbIndex + 1), 0);
             }
             else
             {

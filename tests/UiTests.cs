@@ -130,6 +130,8 @@ public class UiTests : SceneTest
         PcbIndexData onDevice = new PcbIndexData();
         Assert.That(GApi.Instance.OnGetRotateDeviceFunction(0, ref onDevice), Is.True);
         Assert.That(new[] { onDevice.devType, onDevice.funType, onDevice.validValue }, Is.EqualTo(new[] { 2, 0, 4 }));
+        byte[] frame = LastFrame(1);
+        Assert.That(new[] { frame[0], frame[2], frame[4], frame[5], frame[6], frame[10] }, Is.EqualTo(new byte[] { 33, 0x01, 2, 0, 4, 1 }));
 
         // Left Shift (0xE1) stores its modifier bit.
         scene.Get<ButtonPcbIndex>("Pin1").OnClickButton(1);
