@@ -543,9 +543,12 @@ public partial class GApi : MonoBehaviour
         msgWrite[pos] = get_checksum(msgWrite, 2, pos - 1);       //校验和
         msgWrite[pos + 1] = 0xda;               //包尾
 
-        SendCmdAndGetResp(msgWrite[0] - HID_DEVICE_ID, (ulong)(pos + 2), false);
+        if (SendCmdAndGetResp(msgWrite[0] - HID_DEVICE_ID, (ulong)(pos + 2), false) >= 0)
+        {
+            return true;
+        }
 
-        return true;
+        return false;
     }
 
     public bool OnSetKeyMacroFunction(byte keyMacro, byte devType, byte funType, int activeValue, int releaseValue, byte pcbIndex, byte usageId
@@ -581,9 +584,12 @@ public partial class GApi : MonoBehaviour
         msgWrite[pos] = get_checksum(msgWrite, 2, pos - 1);       //校验和
         msgWrite[pos + 1] = 0xda;               //包尾
 
-        SendCmdAndGetResp(msgWrite[0] - HID_DEVICE_ID, (ulong)(pos + 2), false);
+        if (SendCmdAndGetResp(msgWrite[0] - HID_DEVICE_ID, (ulong)(pos + 2), false) >= 0)
+        {
+            return true;
+        }
 
-        return true;
+        return false;
     }
 
     public bool OnGetKeyFunction(byte pcbIndex, ref PcbIndexData pcbData)
@@ -597,8 +603,12 @@ public partial class GApi : MonoBehaviour
         msgWrite[5] = get_checksum(msgWrite, 2, 4);       //校验和
         msgWrite[6] = 0xda;               //包尾
 
-        SendCmdAndGetResp(msgWrite[0] - HID_DEVICE_ID, 7, false);
-        return true;
+        if (SendCmdAndGetResp(msgWrite[0] - HID_DEVICE_ID, 7, false) >= 0)
+        {
+            return true;
+        }
+
+        return false;
     }
 
     public bool OnSetBootloader()
@@ -612,9 +622,12 @@ public partial class GApi : MonoBehaviour
         msgBuf[5] = get_checksum(msgBuf, 2, 4);       //校验和
         msgBuf[6] = 0xda;               //包尾
 
-        SendCmdAndGetResp(msgBuf[0] - HID_DEVICE_ID, 7, false);
+        if (SendCmdAndGetResp(msgBuf[0] - HID_DEVICE_ID, 7, false) >= 0)
+        {
+            return true;
+        }
 
-        return true;
+        return false;
     }
 
     public bool OnSearchFirmware()
@@ -702,9 +715,12 @@ public partial class GApi : MonoBehaviour
         msgBuf[6] = get_checksum(msgBuf, 2, 5);       //校验和
         msgBuf[7] = 0xda;               //包尾
 
-        SendCmdAndGetResp(msgBuf[0] - HID_DEVICE_ID, 8, false);
+        if (SendCmdAndGetResp(msgBuf[0] - HID_DEVICE_ID, 8, false) >= 0)
+        {
+            return true;
+        }
 
-        return true;
+        return false;
     }
 
     public bool OnGetDevConfigInfo()
@@ -1142,9 +1158,12 @@ public partial class GApi : MonoBehaviour
         msgBuf[3] = get_checksum(msgBuf, 2, 1);
         msgBuf[4] = 0xda;
 
-        SendCmdAndGetResp(3, 5, false);
+        if (SendCmdAndGetResp(3, 5, false) >= 0)
+        {
+            return true;
+        }
 
-        return true;
+        return false;
     }
 
     public bool UpdateAppInfo(string filepath, int id, int version, int supportMinVersion)
@@ -1183,14 +1202,17 @@ public partial class GApi : MonoBehaviour
             msgBuf[15] = (byte)((len >> 24) & 0xff);
             msgBuf[16] = (byte)(supportMinVersion & 0xff);
             msgBuf[17] = (byte)((supportMinVersion >> 8) & 0xff);
-            msgBuf[18] = get_checksum(msgBuf, 3, 15);
+            msgBuf[18] = get_checksum(msgBuf, 2, 16);
             msgBuf[19] = 0xda;
 
         }
 
-        SendCmdAndGetResp(3, 20);
+        if (SendCmdAndGetResp(3, 20) > 0)
+        {
+            return true;
+        }
 
-        return true;
+        return false;
     }
 
     public bool SendAppPackage(bool bEncrypt, int offset, int length, byte[] data)

@@ -91,6 +91,10 @@ public class DeviceTests : SceneTest
         Assert.That(new[] { frame[2], frame[4], frame[5], frame[6], frame[7], frame[11], frame[12], frame[13] },
             Is.EqualTo(new byte[] { 0x02, 0xff, 3, 0, 4, 0x80, 20, 4 }));
         Assert.That(frame[14], Is.EqualTo(Checksum(frame, 2, 14)));
+
+        XbsDevice.xbs_plug(0);
+        Assert.That(gapi.OnSetKeyFunction(3, 5, -1, 0, 5, 0) || gapi.OnSetKeyMacroFunction(1, 2, 0, 4, 0, 3, 0, 1, 20)
+            || gapi.OnGetKeyFunction(4, ref unused), Is.False);
     }
 
     [Test]
@@ -120,6 +124,8 @@ public class DeviceTests : SceneTest
         Assert.That(frame[10], Is.EqualTo(Checksum(frame, 2, 10)));
         Assert.That(gapi.OnSetDevSerials("SN01", 0), Is.True);
         Assert.That(gapi.OnSetPlayerId(1), Is.True);
+        XbsDevice.xbs_plug(0);
+        Assert.That(gapi.OnSetPlayerId(1), Is.False);
     }
 
     [Test]
@@ -145,10 +151,10 @@ public class DeviceTests : SceneTest
         string path = Path.GetTempFileName();
         File.WriteAllText(path, "123456789");
         Assert.That(gapi.UpdateAppInfo(path, 1, 0x0104, 0x0100), Is.True);
-        File.Delete(path);
         byte[] frame = LastFrame(3);
         Assert.That(System.BitConverter.ToUInt32(frame, 4), Is.EqualTo(0xCBF43926));
         Assert.That(System.BitConverter.ToUInt32(frame, 12), Is.EqualTo(9));
+        Assert.That(frame[18], Is.EqualTo(Checksum(frame, 2, 18)));
 
         byte[] package = { 1, 2, 3, 4 };
         Assert.That(gapi.SendAppPackage(false, 0, package.Length, package), Is.True);
@@ -160,5 +166,9 @@ public class DeviceTests : SceneTest
 
         gapi.CloseBootloaderCommute();
         Assert.That(gapi.SendAppPackage(false, 0, package.Length, package), Is.False);
+        Assert.That(gapi.UpdateAppInfo(path, 1, 0x0104, 0x0100) || gapi.OnExitBootloader(), Is.False);
+        File.Delete(path);
+        XbsDevice.xbs_plug(0);
+        Assert.That(gapi.OnSetBootloader(), Is.False);
     }
 }
