@@ -115,7 +115,7 @@ public class ButtonPcbIndex : MonoBehaviour
                 GData.pcbIndexData[GData.currPlayer, id].funType = 0;
                 GData.pcbIndexData[GData.currPlayer, id].releaseValue = 0;
                 // The pin byte packs player and pin: player 1 with id 3 gives 1*16+3+1 = 20.
-                GApi.Instance.OnSetRotateDeviceFunction(1, 2, 0, 0, (byte)(GData.currPlayer * 16 + id + 1), 0);
+                GApi.Instance.OnSetRotateDeviceFunction(1, 2, 0, 0, (byte)(GData.currPlayer * GData.PCB_INDEX_NUM + id + 1), 0);
             }
         }
         

@@ -116,7 +116,7 @@ public class PannelDm : MonoBehaviour {
                 GData.pcbIndexData[GData.currPlayer, GData.currSetPcbIndex].releaseValue = 0;
                 // The fifth argument packs player and input as player * 16 + index + 1, so player
                 // 1 with input 3 gives 20.
-                GApi.Instance.OnSetKeyFunction(3, GData.DINPUT_FUNC_TYPE[id], GData.DINPUT_VALUES[id], 0, (byte)(GData.currPlayer * 16 + GData.currSetPcbIndex + 1), 0);
+                GApi.Instance.OnSetKeyFunction(3, GData.DINPUT_FUNC_TYPE[id], GData.DINPUT_VALUES[id], 0, (byte)(GData.currPlayer * GData.PCB_INDEX_NUM + GData.currSetPcbIndex + 1), 0);
             }
             else
             {
@@ -124,7 +124,7 @@ public class PannelDm : MonoBehaviour {
                 GData.pcbIndexData[GData.currPlayer, GData.currSetPcbIndex].devType = 1;
                 GData.pcbIndexData[GData.currPlayer, GData.currSetPcbIndex].funType = GData.MOUSE_FUNC_TYPE[id - 48];
                 GData.pcbIndexData[GData.currPlayer, GData.currSetPcbIndex].releaseValue = 0;
-                GApi.Instance.OnSetKeyFunction(1, GData.MOUSE_FUNC_TYPE[id - 48], GData.MOUSE_VALUES[id - 48], 0,(byte)(GData.currPlayer*16+GData.currSetPcbIndex +1), 0);
+                GApi.Instance.OnSetKeyFunction(1, GData.MOUSE_FUNC_TYPE[id - 48], GData.MOUSE_VALUES[id - 48], 0,(byte)(GData.currPlayer*GData.PCB_INDEX_NUM+GData.currSetPcbIndex +1), 0);
             }
             // Clearing the pending index and button ends the assignment, so later clicks are
             // ignored until another board input is chosen.

@@ -118,7 +118,7 @@ public class PannelMk : MonoBehaviour {
                 GData.pcbIndexData[GData.currPlayer, GData.currSetPcbIndex].keyId = id;
                 // Keyboard bindings go out through OnSetKeyFunction with device type 2, as mouse
                 // bindings below do; both pack the target as player * 16 + index + 1.
-                GApi.Instance.OnSetKeyFunction(2, funcType, validValue, 0, (byte)(GData.currPlayer * 16+GData.currSetPcbIndex + 1), 0);
+                GApi.Instance.OnSetKeyFunction(2, funcType, validValue, 0, (byte)(GData.currPlayer * GData.PCB_INDEX_NUM+GData.currSetPcbIndex + 1), 0);
             }
             else
             {
@@ -128,7 +128,7 @@ public class PannelMk : MonoBehaviour {
                 GData.pcbIndexData[GData.currPlayer, GData.currSetPcbIndex].releaseValue = 0;
                 GData.pcbIndexData[GData.currPlayer, GData.currSetPcbIndex].keyId = id;
 
-                GApi.Instance.OnSetKeyFunction(1, GData.MOUSE_FUNC_TYPE[id - 101], GData.MOUSE_VALUES[id - 101], 0, (byte)(GData.currPlayer * 16 +GData.currSetPcbIndex + 1), 0);
+                GApi.Instance.OnSetKeyFunction(1, GData.MOUSE_FUNC_TYPE[id - 101], GData.MOUSE_VALUES[id - 101], 0, (byte)(GData.currPlayer * GData.PCB_INDEX_NUM +GData.currSetPcbIndex + 1), 0);
             }
             GData.currSetPcbIndex = -1;
             GData.currPcbButton = null;

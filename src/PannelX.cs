@@ -72,7 +72,7 @@ public class PannelX : MonoBehaviour {
             GData.pcbIndexData[GData.currPlayer, GData.currSetPcbIndex].releaseValue = 0;
             // No player filter applies here; the target byte is player * 16 + index + 1, so player
             // 0 with input 5 gives 6.
-            GApi.Instance.OnSetKeyFunction(6, GData.XBOX_FUNC_TYPE[id], GData.XBOX_VALUES[id], 0, (byte)(GData.currPlayer * 16 + GData.currSetPcbIndex + 1), 0);
+            GApi.Instance.OnSetKeyFunction(6, GData.XBOX_FUNC_TYPE[id], GData.XBOX_VALUES[id], 0, (byte)(GData.currPlayer * GData.PCB_INDEX_NUM + GData.currSetPcbIndex + 1), 0);
             
             GData.currSetPcbIndex = -1;
             GData.currPcbButton = null;

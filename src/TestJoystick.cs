@@ -106,7 +106,7 @@ public class TestJoystick : MonoBehaviour {
                 // In Unity's KeyCode enum JoystickButton0 is 330 and each numbered joystick spans
                 // 20 codes, so j = 1 and i = 2 checks 352; a press on any of the eight joysticks
                 // lights button i, and i must stay below 20 to remain within one block.
-                if (Input.GetKey((KeyCode)(330 + j * 20 + i)))
+                if (Input.GetKey(KeyCode.JoystickButton0 + j * 20 + i))
                 {
                     imgButtons[i].color = Color.red;
                     txtButtons[i].color = Color.red;
