@@ -206,23 +206,23 @@ public partial class GApi : MonoBehaviour
 
     public bool InitDevice(int mode)
     {
-        bool bInter = false;
+        bool bOpened = false;
         for (int i = 0; i < 3; ++i)
         {
-            int recordUsage = hid_get_device_and_open(GData.VID[mode], 0, GData.INTERFACE_NUMBER[mode], GData.USAGE[mode, i], GData.USAGE_PAGE[mode], i);
-            if (recordUsage >= 0x2010 && recordUsage < 0x2020)
+            int pid = hid_get_device_and_open(GData.VID[mode], 0, GData.INTERFACE_NUMBER[mode], GData.USAGE[mode, i], GData.USAGE_PAGE[mode], i);
+            if (pid >= 0x2010 && pid < 0x2020)
             {
-                GData.PID[mode] = (ushort)(recordUsage & 0xffff);
-                ddPidOffset.value = recordUsage - 0x2010;
-                bInter = true;
+                GData.PID[mode] = (ushort)(pid & 0xffff);
+                ddPidOffset.value = pid - 0x2010;
+                bOpened = true;
             } else
             {
-                bInter = false;
+                bOpened = false;
                 break;
             }
         }
 
-        return bInter;
+        return bOpened;
     }
 
     public void UnInitDevice()
@@ -235,14 +235,14 @@ public partial class GApi : MonoBehaviour
 
     public bool OpenBootloaderCommute()
     {
-        bool bInter = false;
-        int recordUsage = hid_get_device_and_open(GData.BOOTLOADER_VID, GData.BOOTLOADER_PID, GData.BOOTLOADER_INTERFACE_NUMBER, GData.BOOTLOADER_USAGE, GData.BOOTLOADER_PAGE, 3);
-        if (recordUsage > 0)
+        bool bOpened = false;
+        int pid = hid_get_device_and_open(GData.BOOTLOADER_VID, GData.BOOTLOADER_PID, GData.BOOTLOADER_INTERFACE_NUMBER, GData.BOOTLOADER_USAGE, GData.BOOTLOADER_PAGE, 3);
+        if (pid > 0)
         {
-            bInter = true;
+            bOpened = true;
         }
 
-        return bInter;
+        return bOpened;
     }
 
     public void CloseBootloaderCommute()
@@ -646,7 +646,7 @@ public partial class GApi : MonoBehaviour
         {
             Debug.Log(string.Format("recv firmware:0x{0:X2} 0x{1:X2} 0x{2:X2} 0x{3:X2} 0x{4:X2} 0x{5:X2} 0x{6:X2} 0x{7:X2}",
                 msgBuf[0], msgBuf[1], msgBuf[2], msgBuf[3], msgBuf[4], msgBuf[5], msgBuf[6], msgBuf[7]));
-            GData.firwareVersion = string.Format("V{0:d}.{1:d}", msgBuf[7], msgBuf[6]);
+            GData.firmwareVersion = string.Format("V{0:d}.{1:d}", msgBuf[7], msgBuf[6]);
             return true;
         }
 
@@ -1057,7 +1057,7 @@ public partial class GApi : MonoBehaviour
         return false;
     }
 
-    public bool OnUpdateAppInfo(int crc, int appId, int appVer, int appLen, int lowsetVer)
+    public bool OnUpdateAppInfo(int crc, int appId, int appVer, int appLen, int lowestVer)
     {
         System.Array.Clear(msgBuf, 0, 128);
         msgBuf[0] = 0x1f;
@@ -1076,8 +1076,8 @@ public partial class GApi : MonoBehaviour
         msgBuf[13] = (byte)((appLen >> 8) & 0xff);
         msgBuf[14] = (byte)((appLen >> 16) & 0xff);
         msgBuf[15] = (byte)((appLen >> 24) & 0xff);
-        msgBuf[16] = (byte)(lowsetVer & 0xff);
-        msgBuf[17] = (byte)((lowsetVer >> 8) & 0xff);
+        msgBuf[16] = (byte)(lowestVer & 0xff);
+        msgBuf[17] = (byte)((lowestVer >> 8) & 0xff);
         msgBuf[18] = get_checksum(msgBuf, 2, 16);
         msgBuf[19] = 0xda;
 

@@ -323,7 +323,7 @@ public class GData{
     #endregion
 
     [HideInInspector]
-    public static string firwareVersion = string.Empty;
+    public static string firmwareVersion = string.Empty;
 
     [HideInInspector]
     public static int[] pinStates = new int[2];

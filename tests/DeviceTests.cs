@@ -116,7 +116,7 @@ public class DeviceTests : SceneTest
     public void J20_TheDeviceIdentity()
     {
         Assert.That(gapi.OnSearchFirmware(), Is.True);
-        Assert.That(GData.firwareVersion, Is.EqualTo("V1.4"));
+        Assert.That(GData.firmwareVersion, Is.EqualTo("V1.4"));
 
         Assert.That(gapi.OnSetDevName("Yoke", 1), Is.True);
         byte[] frame = LastFrame(2);

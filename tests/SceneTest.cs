@@ -23,7 +23,7 @@ public class SceneTest
         GData.pcbIndexData = new PcbIndexData[GData.PCB_PLAYER_NUM, GData.PCB_INDEX_NUM];
         GData.PID[0] = 0x2010;
         GData.isCorrectData = false;
-        GData.firwareVersion = string.Empty;
+        GData.firmwareVersion = string.Empty;
         XbsDevice.xbs_plug(1);
         XbsDevice.xbs_set_pid_offset(0);
         scene = Scene.Build();
