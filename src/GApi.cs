@@ -659,13 +659,13 @@ public partial class GApi : MonoBehaviour
         msgBuf[0] = OTHER_SETTING_ID;
         msgBuf[1] = 0xce;               //函数索引
         msgBuf[2] = 0x02;               //命令ID
-        int len = name.ToCharArray().Length;
+        int len = name.Length;
         msgBuf[3] = (byte)(2 + len);               //数据段length
         msgBuf[4] = 0;
         msgBuf[5] = (byte)(index == 0 ? 0 : 0xff);
         for(int i = 0; i < len; ++i)
         {
-            msgBuf[6 + i] = (byte)name.ToCharArray()[i];
+            msgBuf[6 + i] = (byte)name[i];
         }
         msgBuf[6 + len] = get_checksum(msgBuf, 2, 5 + len);       //校验和
         msgBuf[6 + len + 1] = 0xda;               //包尾
@@ -684,13 +684,13 @@ public partial class GApi : MonoBehaviour
         msgBuf[0] = OTHER_SETTING_ID;
         msgBuf[1] = 0xce;               //函数索引
         msgBuf[2] = 0x03;               //命令ID
-        int len = name.ToCharArray().Length;
+        int len = name.Length;
         msgBuf[3] = (byte)(2 + len);               //数据段length
         msgBuf[4] = 0;
         msgBuf[5] = (byte)(index == 0 ? 0 : 0xff);
         for (int i = 0; i < len; ++i)
         {
-            msgBuf[6 + i] = (byte)name.ToCharArray()[i];
+            msgBuf[6 + i] = (byte)name[i];
         }
         msgBuf[6 + len] = get_checksum(msgBuf, 2, 5 + len);       //校验和
         msgBuf[6 + len + 1] = 0xda;               //包尾
@@ -1096,8 +1096,8 @@ public partial class GApi : MonoBehaviour
         msgBuf[1] = 0xce;
         msgBuf[2] = 0xc7;
         msgBuf[3] = 0x02;
-        msgBuf[4] = (byte)metaOffset;
-        msgBuf[5] = (byte)metaLen;
+        msgBuf[4] = metaOffset;
+        msgBuf[5] = metaLen;
         msgBuf[6] = get_checksum(msgBuf, 2, 4);
         msgBuf[7] = 0xda;
 
@@ -1180,7 +1180,7 @@ public partial class GApi : MonoBehaviour
             byte[] buffer = new byte[len];
             try
             {
-                int readLen = filestream.Read(buffer, 0, len);
+                filestream.Read(buffer, 0, len);
                 filestream.Close();
             }
             catch (System.Exception)
