@@ -14,7 +14,7 @@ public class DeviceTests : SceneTest
     }
 
     [Test]
-    public void J15_TheDeviceIsOpenedWhenPlugged()
+    public void TheDeviceIsOpenedWhenPlugged()
     {
         Assert.That(GData.lastPidOffset, Is.EqualTo(0));
         XbsDevice.xbs_set_pid_offset(5);
@@ -43,7 +43,7 @@ public class DeviceTests : SceneTest
     }
 
     [Test]
-    public void J16_MouseSettingsComeBack()
+    public void MouseSettingsComeBack()
     {
         Assert.That(gapi.OnSetMouseXY(3), Is.True);
         Assert.That(gapi.OnSetMouseWheel(7), Is.True);
@@ -59,7 +59,7 @@ public class DeviceTests : SceneTest
     }
 
     [Test]
-    public void J17_KeyboardAndGameSettingsFrames()
+    public void KeyboardAndGameSettingsFrames()
     {
         Assert.That(gapi.OnSetKeyboardValue(0, 4, 1), Is.True);
         Assert.That(gapi.OnSetKeyboardMacro(1, 0, 4, 0, 2), Is.True);
@@ -75,7 +75,7 @@ public class DeviceTests : SceneTest
     }
 
     [Test]
-    public void J18_AKeyFunctionIsReadBackByTheReadThread()
+    public void AKeyFunctionIsReadBackByTheReadThread()
     {
         Assert.That(gapi.OnSetKeyFunction(3, 5, -1, 0, 5, 0), Is.True);
         PcbIndexData unused = new PcbIndexData();
@@ -98,7 +98,7 @@ public class DeviceTests : SceneTest
     }
 
     [Test]
-    public void J19_ARotateFunctionComesBack()
+    public void ARotateFunctionComesBack()
     {
         Assert.That(gapi.OnSetRotateDeviceFunction(6, 3, 170, 0x0102, 7, 0), Is.True);
         PcbIndexData data = new PcbIndexData();
@@ -113,7 +113,7 @@ public class DeviceTests : SceneTest
     }
 
     [Test]
-    public void J20_TheDeviceIdentity()
+    public void TheDeviceIdentity()
     {
         Assert.That(gapi.OnSearchFirmware(), Is.True);
         Assert.That(GData.firmwareVersion, Is.EqualTo("V1.4"));
@@ -129,7 +129,7 @@ public class DeviceTests : SceneTest
     }
 
     [Test]
-    public void J21_StoredConfigurationAndLight()
+    public void StoredConfigurationAndLight()
     {
         Assert.That(gapi.OnGetDevConfigInfo(), Is.True);
         Assert.That(gapi.OnSaveDevConfigInfo(2), Is.True);
@@ -140,7 +140,7 @@ public class DeviceTests : SceneTest
     }
 
     [Test]
-    public void J22_AFirmwareUpdate()
+    public void AFirmwareUpdate()
     {
         Assert.That(gapi.OnSetBootloader(), Is.True);
         Assert.That(gapi.OpenBootloaderCommute(), Is.True);

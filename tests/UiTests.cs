@@ -16,7 +16,7 @@ public class UiTests : SceneTest
     }
 
     [Test]
-    public void J1_ChoosingAModeShowsItAndItsPanel()
+    public void ChoosingAModeShowsItAndItsPanel()
     {
         ModeSelect modeSelect = scene.Get<ModeSelect>("ModeSelect");
         Assert.That(TextOf("txtCurrModeTips"), Is.EqualTo("NONE"));
@@ -38,7 +38,7 @@ public class UiTests : SceneTest
     }
 
     [Test]
-    public void J2_ShowBoardTogglesTheViews()
+    public void ShowBoardTogglesTheViews()
     {
         PannelSelect pannelSelect = scene.Get<PannelSelect>("PannelSelect");
         Button toggle = scene.Get<Button>("btnShowBoard");
@@ -59,7 +59,7 @@ public class UiTests : SceneTest
     }
 
     [Test]
-    public void J3_SetPlayerHighlightsAndChoosesThePlayer()
+    public void SetPlayerHighlightsAndChoosesThePlayer()
     {
         Button player = scene.Get<Button>("btnPlayer0");
 
@@ -74,7 +74,7 @@ public class UiTests : SceneTest
     }
 
     [Test]
-    public void J4_AClickedPinWaitsAndClickedAgainIsCleared()
+    public void AClickedPinWaitsAndClickedAgainIsCleared()
     {
         ButtonPcbIndex pin = scene.Get<ButtonPcbIndex>("Pin3");
         Assert.That(pin.GetState(), Is.EqualTo(0));
@@ -103,7 +103,7 @@ public class UiTests : SceneTest
     }
 
     [Test]
-    public void J4_ABoundPinClickedFreesItsKey()
+    public void ABoundPinClickedFreesItsKey()
     {
         ChoosePin(0, 2);
         scene.Get<PannelMk>("PannelMk").OnClickKey(58);
@@ -117,7 +117,7 @@ public class UiTests : SceneTest
     }
 
     [Test]
-    public void J5_AKeyBindsThePinAndReachesTheDevice()
+    public void AKeyBindsThePinAndReachesTheDevice()
     {
         PannelMk pannelMk = scene.Get<PannelMk>("PannelMk");
         ChoosePin(0, 0);
@@ -140,7 +140,7 @@ public class UiTests : SceneTest
     }
 
     [Test]
-    public void J5_AUsedKeyGivesATipAndBindsNothing()
+    public void AUsedKeyGivesATipAndBindsNothing()
     {
         PannelMk pannelMk = scene.Get<PannelMk>("PannelMk");
         ChoosePin(0, 0);
@@ -156,7 +156,7 @@ public class UiTests : SceneTest
     }
 
     [Test]
-    public void J5_AMouseFunctionGoesOutAsAKeyFunction()
+    public void AMouseFunctionGoesOutAsAKeyFunction()
     {
         ChoosePin(0, 4);
         scene.Get<PannelMk>("PannelMk").OnClickKey(105);
@@ -169,7 +169,7 @@ public class UiTests : SceneTest
     }
 
     [Test]
-    public void J5_SetKeyRecordsWithoutSendingAndResetAllFreesTheKeys()
+    public void SetKeyRecordsWithoutSendingAndResetAllFreesTheKeys()
     {
         PannelMk pannelMk = scene.Get<PannelMk>("PannelMk");
         ChoosePin(0, 6);
@@ -184,7 +184,7 @@ public class UiTests : SceneTest
     }
 
     [Test]
-    public void J6_DirectInputBindsForPlayerZeroOnly()
+    public void DirectInputBindsForPlayerZeroOnly()
     {
         PannelDm pannelDm = scene.Get<PannelDm>("PannelDm");
         ChoosePin(1, 5);
@@ -206,7 +206,7 @@ public class UiTests : SceneTest
     }
 
     [Test]
-    public void J7_XboxBindsAndSetKeyStoresTheAxisEnds()
+    public void XboxBindsAndSetKeyStoresTheAxisEnds()
     {
         PannelX pannelX = scene.Get<PannelX>("PannelX");
         ChoosePin(2, 7);
@@ -227,7 +227,7 @@ public class UiTests : SceneTest
     }
 
     [Test]
-    public void J8_DeviceValuesMapBackToPanelIds()
+    public void DeviceValuesMapBackToPanelIds()
     {
         Assert.That(GData.GetKeyboardIdByValue(2, 0, 4), Is.EqualTo(58));
         Assert.That(GData.GetKeyboardIdByValue(2, 1, 0x02), Is.EqualTo(73));
@@ -247,7 +247,7 @@ public class UiTests : SceneTest
     }
 
     [Test]
-    public void J9_TheJoystickTestShowsAxesAndPressedButtons()
+    public void TheJoystickTestShowsAxesAndPressedButtons()
     {
         Input.SetAxis("Horizontal", 1f);
         Input.SetAxis("Vertical", -1f);
@@ -273,7 +273,7 @@ public class UiTests : SceneTest
     }
 
     [Test]
-    public void J10_TestShowsTheAxes()
+    public void TestShowsTheAxes()
     {
         Input.SetAxis("Horizontal", 0.5f);
         scene.Send("Update");
@@ -284,7 +284,7 @@ public class UiTests : SceneTest
     }
 
     [Test]
-    public void J11_CalibrationShowsTheYokeSamples()
+    public void CalibrationShowsTheYokeSamples()
     {
         Flightyoke yoke = scene.Get<Flightyoke>("Flightyoke");
         XbsDevice.xbs_move_yoke(0, 500);
@@ -309,7 +309,7 @@ public class UiTests : SceneTest
     }
 
     [Test]
-    public void J13_DropEventLogsOnlyAChangedValue()
+    public void DropEventLogsOnlyAChangedValue()
     {
         TextWriter console = System.Console.Out;
         StringWriter log = new StringWriter();
@@ -330,7 +330,7 @@ public class UiTests : SceneTest
     }
 
     [Test]
-    public void J14_ButtonBaseStartsInTheNormalColour()
+    public void ButtonBaseStartsInTheNormalColour()
     {
         Image image = scene.Get<Image>("btnMode1");
         image.color = Color.red;

@@ -9,7 +9,7 @@ public class WindowsTests : SceneTest
     static extern IntPtr user32_get_window_title();
 
     [Test]
-    public void J12_TheWindowIsTitled()
+    public void TheWindowIsTitled()
     {
         scene.Get<SetWindowText>("SetWindowText").Start();
 
@@ -17,7 +17,7 @@ public class WindowsTests : SceneTest
     }
 
     [Test]
-    public void J23_TheChosenFirmwareFile()
+    public void TheChosenFirmwareFile()
     {
         string path = Path.Combine(Path.GetTempPath(), "firmware.bin");
         File.WriteAllText(path, "firmware");
