@@ -27,7 +27,7 @@ public partial class GApi : MonoBehaviour
     public static extern int hid_check_device(ushort vid, ushort pid);
 
     [DllImport("xbs", EntryPoint = "hid_get_device_and_open")]
-    public static extern int hid_get_device_and_open(ushort vid, ushort pid, int id, ushort usage, ushort uspage, int hid);
+    public static extern int hid_get_device_and_open(ushort vid, ushort pid, int interfaceNumber, ushort usage, ushort usagePage, int index);
 
     [DllImport("xbs", EntryPoint = "hid_write_by_index")]
     public static extern int hid_write_by_index(int index, byte[] data, ulong length);
